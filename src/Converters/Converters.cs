@@ -161,11 +161,11 @@ namespace VideoDownloader.Converters
                 {
                     if (num == 1)
                     {
-                        return "(" + num.ToString() + " " + Localization.Texts.DravotoVideoDownloader.Error + ")";
+                        return "(" + num.ToString() + " " + DravotoVideoDownloader.Error + ")";
                     }
                     else
                     {
-                        return "(" + num.ToString() + " " + Localization.Texts.DravotoVideoDownloader.Errors + ")";
+                        return "(" + num.ToString() + " " + DravotoVideoDownloader.Errors + ")";
                     }
                 }
             }
@@ -210,9 +210,8 @@ namespace VideoDownloader.Converters
             }
             if (timeSpan.TotalSeconds > 0)
             {
-                // Minutes are zero-padded only when there is a preceding hour part; the test is
-                // strictly greater than one hour, so exactly one hour gives "1:0:00".
-                if (timeSpan.TotalHours > 1)
+                // Minutes are zero-padded only when there is a preceding hour part.
+                if (timeSpan.TotalHours >= 1)
                 {
                     stringOk.Append(timeSpan.Minutes.ToString("00"));
                 }
@@ -266,7 +265,7 @@ namespace VideoDownloader.Converters
                 {
                     if (timeSpan.TotalDays >= 1)
                     {
-                        return Localization.Texts.DravotoVideoDownloader.Unestimated;
+                        return DravotoVideoDownloader.Unestimated;
                     }
                     // Hours comes from the Hours component, which is safe here because spans of a
                     // day or more have already returned.
@@ -275,7 +274,7 @@ namespace VideoDownloader.Converters
                 }
                 if (timeSpan.TotalSeconds > 0)
                 {
-                    if (timeSpan.TotalHours > 1)
+                    if (timeSpan.TotalHours >= 1)
                     {
                         stringOk.Append(timeSpan.Minutes.ToString("00"));
                     }

@@ -5,13 +5,13 @@ using VideoDownloader.Model.Parsing;
 using VideoDownloader.Model.Tasks;
 using VideoDownloader.ViewModels;
 using VideoDownloader.ViewModels.Converters;
-using VideoDownloader.ViewModels.Extensions;
 
 namespace VideoDownloader.Persistent
 {
 	/// <summary>
 	/// Describes persistent state of single task
 	/// </summary>
+	[System.Serializable]
 	public class APersistentTask : IPersistentTask
 	{
 		public IEnumerable<string> TempFileNames { get; protected set; }

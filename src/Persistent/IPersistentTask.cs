@@ -20,6 +20,6 @@ namespace VideoDownloader.Persistent
         /// Names of temporary files the task had created, kept so a restored task can reuse or
         /// remove them.
         /// </summary>
-        List<String> TempFileNames { get; set; }
+        IEnumerable<String> TempFileNames { get; }
     }
 }

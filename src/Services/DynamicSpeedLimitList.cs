@@ -27,6 +27,7 @@ namespace VideoDownloader.Services
 		{
 			_speedLimits = new List<int>();
 			_deltasForSpeedLimitCollection = new List<int> { 1, 1, 5, 10, 25, 50 };
+			_currentSpeed = -1;
 
 			CurrentSpeedLimitString = currentSpeed;
 		}

@@ -57,7 +57,7 @@ namespace VideoDownloader.Services
             
             // Only conversion carries the target type, as the action name plus an underscore plus
             // the conversion type; every other action is sent by its name alone.
-            if (result.SelectedAction == TaskAction.ConvertToFormat)
+            if (result.SelectedAction == TaskAction.DownloadAndConvert)
             {
                 Collector.Add(CollectorFieldNames.SelectedAction, result.SelectedAction + "_" + result.OutputType.ToConversionType());
             }
@@ -94,7 +94,7 @@ namespace VideoDownloader.Services
         /// </summary>
         public FVDStatisticsCollectorBuilder SetPlaylistSelectionResult(PlaylistSelectionResult result)
         {
-            if (result.SelectedAction == TaskAction.ConvertToFormat)
+            if (result.SelectedAction == TaskAction.DownloadAndConvert)
             {
                 Collector.Add(CollectorFieldNames.SelectedAction, result.SelectedAction + "_" + result.OutputType.ToConversionType());
             }

@@ -83,9 +83,7 @@ namespace VideoDownloader.Services
 				}
 			}
 
-			// With <=, the queue can hold MaxMessagesCount + 1 entries, which is 5 with the
-			// default of 4.
-			if (MessageQueue.Count <= MaxMessagesCount)
+			if (MessageQueue.Count < MaxMessagesCount)
 			{
 				MessageQueue.Add(messageViewModel);
 				SetPosition(messageView, MessageQueue.Count - 1);

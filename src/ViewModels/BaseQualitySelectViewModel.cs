@@ -10,7 +10,6 @@ using System.Windows.Input;
 using Common.Commands;
 using Common.ViewModels;
 using VideoDownloader.Model;
-using VideoDownloader.Model.Adaptive;
 using VideoDownloader.Model.Conversion;
 using VideoDownloader.Model.Enums;
 using VideoDownloader.Settings;

@@ -22,7 +22,7 @@ namespace VideoDownloader.ViewModels
             _listBoxVisibility = false;
             _addAccountViewModel = new EditAccountViewModel(new Account(userSettings.LastSelectedAccountType), true);
 
-            Mediator<ViewModelMessage>.Instance.Register(AccountAdditionConfirmed, ViewModelMessage.AccountAdditionConfirmed);
+            Mediator<ViewModelMessage>.Instance.Register(AccountAdditionConfirmed, ViewModelMessage.NewAccountCreated);
             Mediator<ViewModelMessage>.Instance.Register(AccountChanged, ViewModelMessage.NeededToUpdateAccounts);
 
             LoadAccounts();

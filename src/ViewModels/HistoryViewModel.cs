@@ -170,7 +170,7 @@ namespace VideoDownloader.ViewModels
             // When the removed item is the only one selected, selection moves to the previous
             // entry in the list the user is viewing. That is the search results during a search,
             // otherwise the full list. For example, removing the item at index 3 selects the item
-            // at index 2.
+            // at index 2; removing the first item selects the next one.
             if (itemViewModel == _currentItem && CurrentHistoryItems.Count <= 1)
             {
                 ObservableCollection<HistoryItemViewModel> containerHistoryList;
@@ -183,6 +183,8 @@ namespace VideoDownloader.ViewModels
 
                 if (pos > 0)
                     pos--;
+                else
+                    pos++;
 
                 if (pos < containerHistoryList.Count)
                     newCurrentItem = containerHistoryList[pos];

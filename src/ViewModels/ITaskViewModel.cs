@@ -8,8 +8,6 @@ using VideoDownloader.Model.Tasks;
 using VideoDownloader.Model.Enums;
 using VideoDownloader.Persistent;
 using VideoDownloader.Model.Subtasks;
-using VideoDownloader.Model.Interfaces;
-using VideoDownloader.ViewModels.DownloadItems;
 
 namespace VideoDownloader.ViewModels
 {

@@ -9,7 +9,6 @@ using Common.Mediator;
 using Common.Statistics;
 using Common.Tools;
 using FMDownloaderSDK;
-using MiddleChainInterface;
 using NLog;
 using VideoDownloader.Enums;
 using VideoDownloader.Model;
@@ -316,10 +315,9 @@ namespace VideoDownloader.ViewModels
             {
                 type = OutputType.FromAudioFormat(_selectedLink.AudioType);
             }
-            else if (SelectedAction == TaskAction.Download2Convert || SelectedAction == TaskAction.Download2ConvertCD)
+            else if (SelectedAction == TaskAction.DownloadAndConvert)
             {
-                // Both conversion actions take their format from the conversion type, not from the
-                // link.
+                // A conversion takes its format from the conversion type, not from the link.
                 type = OutputType.FromConversionType(SelectedConversionType);
             }
             return type;

@@ -1,7 +1,4 @@
 using System.Linq;
-using DravotoCommon;
-using VideoDownloader.Languages;
-using Dravoto.Themes.Tools;
 using VideoDownloader.Model;
 using System.Windows;
 using System.Windows.Controls;

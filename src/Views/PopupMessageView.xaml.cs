@@ -2,11 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Dravoto.CustomControls;
 using VideoDownloader.ViewModels;
-using Dravoto.Themes.Tools;
 using System.Windows.Media.Animation;
 using VideoDownloader.Model;
-using VideoDownloader.Models;
-using VideoDownloader.Languages;
 
 namespace VideoDownloader.Views {
   public partial class PopupMessageView : PopupMessage {

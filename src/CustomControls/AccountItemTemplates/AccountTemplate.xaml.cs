@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Common.Mediator;
 using VideoDownloader.Tools;
-using VideoDownloader.Localization.Texts;
 
 namespace VideoDownloader.CustomControls.AccountItemTemplates {
     /// <summary>
@@ -21,7 +20,7 @@ namespace VideoDownloader.CustomControls.AccountItemTemplates {
 
             Mediator<ViewModelMessage>.Instance.Register(this.EditAccountConfirmed, ViewModelMessage.CloseAddAccountDropOut);
                                                              
-            Mediator<ViewModelMessage>.Instance.Register(this.EditAccountCancelled, ViewModelMessage.EditAccountCancelled);
+            Mediator<ViewModelMessage>.Instance.Register(this.EditAccountCancelled, ViewModelMessage.CancelAccountUpdate);
             // Opening any account's editor broadcasts ShowEditAccount, which closes every
             // template's drop-out, including the sender's; this is why the sender reopens its own
             // drop-out only after notifying.

@@ -1,0 +1,13 @@
+namespace VideoDownloader.Model.Enums
+{
+    public enum State
+    {
+        Queued,
+        Downloading,
+        Converting,
+        Paused,
+        Stopped,
+        Completed,
+        Failed
+    }
+}

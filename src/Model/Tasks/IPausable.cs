@@ -1,0 +1,9 @@
+namespace VideoDownloader.Model.Tasks
+{
+    public interface IPausable
+    {
+        void Pause();
+
+        void Resume();
+    }
+}

@@ -1,0 +1,7 @@
+namespace VideoDownloader.Model.Tasks
+{
+    public interface IPlayable
+    {
+        void Restart();
+    }
+}

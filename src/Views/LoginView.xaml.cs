@@ -1,0 +1,36 @@
+using System.Windows;
+using System.Windows.Input;
+using Common.Mediator;
+using Dravoto.CustomControls;
+using VideoDownloader.Tools;
+using VideoDownloader.ViewModels;
+
+namespace VideoDownloader.Views
+{
+    /// <summary>
+    /// The login window for a private video; the caller sets a LoginViewModel as DataContext,
+    /// which closes the window through ViewRegistry.
+    /// </summary>
+    public partial class LoginView : NonRectWindow
+    {
+        public LoginView()
+        {
+            InitializeComponent();
+            Style = (Style)TryFindResource("MyWindowStyle");
+        }
+
+        private void PasswordBoxPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((LoginViewModel)DataContext).UpdatePasswordCommand.Execute(passwordBox);
+        }
+
+        /// <summary>
+        /// Every key press and release reports the caps-lock state, so the warning follows the
+        /// key while the window has focus.
+        /// </summary>
+        private void CapsLockKeyEvent(object sender, KeyEventArgs e)
+        {
+            Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.CapsLock, (object)Keyboard.IsKeyToggled(Key.CapsLock));
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Linq;
+using VideoDownloader.Model.Parsing;
+using VideoDownloader.Settings;
+using VideoDownloader.ViewModels;
+using Xunit;
+
+namespace SelneLix.Tests
+{
+    public class AccountTests
+    {
+        [Fact]
+        public void AccountIsAddedEditedAndRemovedThroughTheOptions()
+        {
+            var credentials = new CredentialsViewModel();
+            var add = credentials.AddAccountViewModel;
+            string login = "user-" + Guid.NewGuid().ToString("N");
+            add.SelectedAccountType = add.AccountTypes.First();
+            var site = add.SelectedAccountType.Site;
+            add.Login = login;
+            add.AccountPassword = "secret";
+            add.ConfirmAccountAdditionCommand.Execute(null);
+
+            Assert.Contains(new Account(login, "secret", site), UserSettings.Instance.Accounts);
+            var list = credentials.Accounts.ToList();
+            var viewModel = list.Single(a => a.Login == login);
+            // The site group ends with the shared separator.
+            Assert.Same(AccountViewModel.Empty, list[list.FindLastIndex(a => a.Site == site) + 1]);
+
+            viewModel.EditViewModel.Login = login + "-edited";
+            viewModel.EditViewModel.ConfirmAccountAdditionCommand.Execute(null);
+
+            Assert.Equal(login + "-edited", viewModel.Login);
+            Assert.Contains(new Account(login + "-edited", "secret", site), UserSettings.Instance.Accounts);
+            Assert.DoesNotContain(new Account(login, "secret", site), UserSettings.Instance.Accounts);
+
+            viewModel.RemoveAccountCommand.Execute(viewModel);
+
+            Assert.DoesNotContain(viewModel, credentials.Accounts);
+            Assert.DoesNotContain(viewModel.Account, UserSettings.Instance.Accounts);
+        }
+
+        [Fact]
+        public void CancelledEditRestoresTheStoredValues()
+        {
+            var account = new Account("bob", "pw", AccountType.SupportedAccountTypes.First().Site);
+            var viewModel = new AccountViewModel(account);
+
+            viewModel.EditViewModel.Login = "eve";
+            viewModel.EditViewModel.AccountPassword = "other";
+            viewModel.EditViewModel.CancelAccountAdditionCommand.Execute(null);
+
+            Assert.Equal("bob", viewModel.EditViewModel.Login);
+            Assert.Equal("pw", viewModel.EditViewModel.AccountPassword);
+            Assert.Same(account, viewModel.Account);
+        }
+    }
+}
