@@ -201,6 +201,11 @@ namespace VideoDownloader.ViewModels
         public void SubscribeToParsingViewModel(ParsingViewModel parsingViewModel)
         {
             parsingViewModel.ParsingCompleted += ParsingCompleted;
+            parsingViewModel.RemoveCommand = new DelegateCommand(() =>
+            {
+                parsingViewModel.Stop();
+                Tasks.Remove(parsingViewModel);
+            });
         }
 
         private void ParsingCompleted(object sender, EventArgs e)
@@ -514,6 +519,7 @@ namespace VideoDownloader.ViewModels
         {
             var viewModel = new QualitySelectViewModel(info, links, info.m_duration, "Add");
             var view = new Views.QualitySelectView { DataContext = viewModel };
+            view.Closing += (sender, e) => viewModel.BeforeViewClosedCommand.Execute(null);
             viewModel.RequestClose = new DelegateCommand<object>(result =>
             {
                 // Null comes from a window that is closing already.
@@ -527,6 +533,7 @@ namespace VideoDownloader.ViewModels
         {
             var viewModel = new PlaylistSelectViewModel(info, new PlaylistXmlReader());
             var view = new Views.PlaylistSelectView { DataContext = viewModel };
+            view.Closing += (sender, e) => viewModel.BeforeViewClosedCommand.Execute(null);
             viewModel.RequestClose = new DelegateCommand<object>(result =>
             {
                 if (result != null) view.AnimatedClose();

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Windows.Input;
-using Common.Commands;
 using Common.ViewModels;
 using FMDownloaderSDK;
 using VideoDownloader.Enums;
@@ -18,7 +17,6 @@ namespace VideoDownloader.ViewModels
         private readonly SynchronizationContext _context;
         private ParsingState _state;
         private string _errorMessage = string.Empty;
-        private DelegateCommand _stopCommand;
 
         public ParsingViewModel(string url)
         {
@@ -62,10 +60,10 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         public Account Account { get; private set; }
 
-        public ICommand StopCommand
-        {
-            get { return _stopCommand ?? (_stopCommand = new DelegateCommand(Stop)); }
-        }
+        /// <summary>
+        /// Set by the list's owner: stops the item and takes it out of the list.
+        /// </summary>
+        public ICommand RemoveCommand { get; set; }
 
         public void Start(Account account = null)
         {

@@ -206,7 +206,6 @@ namespace VideoDownloader.ViewModels
             if (e.PropertyName == "IsChecked")
             {
                 UpdateEstimatedVideoSize();
-                ((DelegateCommand)DownloadCommand).RaiseCanExecuteChanged();
             }
         }
     }

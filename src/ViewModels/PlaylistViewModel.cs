@@ -285,8 +285,6 @@ namespace VideoDownloader.ViewModels
             }
             _isFinished = true;
             NotifyState();
-            // The folder may exist only now.
-            if (_openFolderCommand != null) _openFolderCommand.RaiseCanExecuteChanged();
             OnQueueItemCompleted(this, EventArgs.Empty);
             OnCompleted(new CompletedEventArgs(Error, _result.OutputFolder));
         }

@@ -26,7 +26,6 @@ namespace VideoDownloader.ViewModels
         private readonly SynchronizationContext _context;
         private DelegateCommand _pauseCommand;
         private DelegateCommand _resumeCommand;
-        private DelegateCommand _stopCommand;
         private DelegateCommand _openFolderCommand;
         private DelegateCommand _playCommand;
 
@@ -140,11 +139,6 @@ namespace VideoDownloader.ViewModels
         public ICommand ResumeCommand
         {
             get { return _resumeCommand ?? (_resumeCommand = new DelegateCommand(Resume)); }
-        }
-
-        public ICommand StopCommand
-        {
-            get { return _stopCommand ?? (_stopCommand = new DelegateCommand(Stop)); }
         }
 
         public ICommand OpenFolderCommand

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Common.Commands;
 using VideoDownloader.ViewModels;
 
 namespace VideoDownloader.Views
@@ -30,9 +29,6 @@ namespace VideoDownloader.Views
             {
                 viewModel.CurrentHistoryItems.Add(item);
             }
-            // The commands do not requery by themselves, and their CanExecute counts the selection.
-            ((DelegateCommand)viewModel.PlayItemCommand).RaiseCanExecuteChanged();
-            ((DelegateCommand)viewModel.ShowItemInFolderCommand).RaiseCanExecuteChanged();
         }
     }
 }

@@ -72,6 +72,11 @@ namespace VideoDownloader.Views {
       }
     }
 
+    // Typing in the path box makes it edit OutputFileEditablePath until the edit ends.
+    private void CmbOutputFileTextCangedManualChanged(object sender, System.EventArgs e) {
+      IsOutputPathChangedManual = cmbOutputFile.TextCangedManual;
+    }
+
     //Prevent from scrolling per line
     private void ScrollMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e) {
       // The original wheel event is swallowed so the inner control does not scroll; a copy is

@@ -131,6 +131,14 @@ namespace VideoDownloader.Views
             }
         }
 
+        /// <summary>
+        /// Typing in the path box makes it edit OutputFileEditablePath until the edit ends.
+        /// </summary>
+        private void cmbOutputFile_TextCangedManualChanged(object sender, EventArgs e)
+        {
+            IsOutputPathChangedManual = cmbOutputFile.TextCangedManual;
+        }
+
         private void qualitySelect_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             // A click anywhere outside the path box moves focus to the zero-size label, which

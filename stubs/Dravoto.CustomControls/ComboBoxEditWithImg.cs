@@ -29,10 +29,23 @@ namespace Dravoto.CustomControls
             set { SetValue(EditableTextProperty, value); }
         }
 
+        private bool _textCangedManual;
+
         /// <summary>
         /// Set when the user types or deletes text; the owner clears it once the edit is taken.
         /// </summary>
-        public bool TextCangedManual { get; set; }
+        public bool TextCangedManual
+        {
+            get { return _textCangedManual; }
+            set
+            {
+                if (_textCangedManual == value) return;
+                _textCangedManual = value;
+                if (TextCangedManualChanged != null) TextCangedManualChanged(this, System.EventArgs.Empty);
+            }
+        }
+
+        public event System.EventHandler TextCangedManualChanged;
 
         // SetCurrentValue keeps the binding that the owner puts on either property: a one-way
         // binding of EditableText survives the text the user types, a two-way one receives it.

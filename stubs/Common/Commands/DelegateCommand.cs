@@ -1,6 +1,6 @@
 // Replaces the maker's Common library (Common.Commands): ICommand wrappers around delegates.
-// CanExecuteChanged is a plain event raised by RaiseCanExecuteChanged (no WPF CommandManager,
-// so the commands also load under Mono).
+// CanExecuteChanged follows WPF's CommandManager, so a bound control asks CanExecute again after
+// any input; the accessors are compiled only when WPF subscribes, so the commands load under Mono.
 using System;
 using System.Windows.Input;
 
@@ -22,7 +22,11 @@ namespace Common.Commands
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -32,15 +36,6 @@ namespace Common.Commands
         public void Execute(object parameter)
         {
             _execute();
-        }
-
-        public void RaiseCanExecuteChanged()
-        {
-            var handler = CanExecuteChanged;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
     }
 
@@ -53,7 +48,11 @@ namespace Common.Commands
             _execute = execute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -63,15 +62,6 @@ namespace Common.Commands
         public void Execute(object parameter)
         {
             _execute((T)parameter);
-        }
-
-        public void RaiseCanExecuteChanged()
-        {
-            var handler = CanExecuteChanged;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
     }
 }
