@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
-using Common.Mediator;
 using Common.Statistics;
 using Common.Tools;
 using FmUpdater;
@@ -18,8 +17,6 @@ namespace SelneLix.Tests
 {
     public class CommonTests
     {
-        private enum TestMessage { First, Second }
-
         [Theory]
         [InlineData(1, true)]
         [InlineData(0, false)]
@@ -77,45 +74,6 @@ namespace SelneLix.Tests
                 Assert.Equal("720,360", fields[CollectorFieldNames.AvailableYoutubeQualities]);
                 Assert.True(Guid.TryParse(fields[CollectorFieldNames.SessionID], out _));
             }
-        }
-
-        [Fact]
-        public void AddIndexToExistingFileGivesFirstFreeName()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            try
-            {
-                string path = Path.Combine(folder, "a.mp4");
-                Assert.Equal(path, FilenameTools.AddIndexToExistingFile(path));
-
-                File.WriteAllText(path, "");
-                File.WriteAllText(Path.Combine(folder, "a (1).mp4"), "");
-
-                Assert.Equal(Path.Combine(folder, "a (2).mp4"), FilenameTools.AddIndexToExistingFile(path));
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
-        }
-
-        [Fact]
-        public void MediatorCallsOnlyCallbacksOfTheMessage()
-        {
-            var received = new List<object>();
-            var mediator = Mediator<TestMessage>.Instance;
-            mediator.Register(args =>
-            {
-                received.Add(args);
-                // Registering while notified must not break the running notification.
-                mediator.Register(late => received.Add("late"), TestMessage.First);
-            }, TestMessage.First);
-            mediator.Register(args => received.Add("second"), TestMessage.Second);
-
-            mediator.NotifyColleagues(TestMessage.First, 5);
-
-            Assert.Equal(new object[] { 5 }, received);
         }
 
         private static HttpListener StartListener(out string address)

@@ -15,6 +15,7 @@ using VideoDownloader.Model.Errors;
 using VideoDownloader.Model.Parsing;
 using VideoDownloader.Model.TaskParameter;
 using VideoDownloader.Model.Tasks;
+using VideoDownloader.Services;
 using VideoDownloader.TaskManagers;
 using VideoDownloader.ViewModels;
 using Xunit;
@@ -177,6 +178,15 @@ namespace SelneLix.Tests
                     DownloadManager.Instance.MaxSpeed = 0;
                 }
             }
+        }
+
+        [Fact]
+        public void SpeedChoices_StartingUnlimited_OfferHundredsToAThousand()
+        {
+            var list = new DynamicSpeedLimitList(DynamicSpeedLimitList.SpeedUnlimitedString);
+
+            Assert.Equal(new[] { DynamicSpeedLimitList.SpeedUnlimitedString, "", "1000", "900", "800", "700", "600", "500", "400", "300", "200", "100" },
+                         list.GetList());
         }
 
         [Fact]

@@ -116,6 +116,22 @@ namespace SelneLix.Tests
         }
 
         [Fact]
+        public void AdultVideo_ShowsTheSafePreviewOnlyWhileAdultSitesAreLocked()
+        {
+            Assert.Equal(CoverType.Default, CreateTask("http://127.0.0.1:1/clip.mp4", true).CoverType);
+            UserSettings.Instance.MasterPassword = "lock";
+            try
+            {
+                Assert.Equal(CoverType.SafePreview, CreateTask("http://127.0.0.1:1/clip.mp4", true).CoverType);
+                Assert.Equal(CoverType.Default, CreateTask("http://127.0.0.1:1/clip.mp4").CoverType);
+            }
+            finally
+            {
+                UserSettings.Instance.MasterPassword = null;
+            }
+        }
+
+        [Fact]
         public void Popup_ClosesOnceByItself_OrAtOnceOnQuickClose()
         {
             var timed = new PopupMessageViewModel(PopupMessageType.TaskCompleted, "clip", TimeSpan.FromMilliseconds(100), _folder);
@@ -175,10 +191,10 @@ namespace SelneLix.Tests
             }
         }
 
-        private TaskViewModel CreateTask(string url)
+        private TaskViewModel CreateTask(string url, bool isAdult = false)
         {
             var quality = new QualityInfo { m_url = url, m_extension = ".mp4", m_qualityID = 360 };
-            var info = new SingleVideoInfo { m_url = url, m_title = "clip" };
+            var info = new SingleVideoInfo { m_url = url, m_title = "clip", m_isAdult = isAdult };
             info.m_qualities.Add(quality);
             var link = new Link(quality, TimeSpan.Zero);
             var result = new VideoSelectionResult(info, link, Path.Combine(_folder, "clip.mp4"), TaskAction.Download,

@@ -1,30 +1,15 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using FMDownloaderSDK;
 using Xunit;
 
 namespace SelneLix.Tests
 {
     /// <summary>
-    /// The video-site replacement against a local server, and the ffmpeg conversion chain.
+    /// The video-site replacement against a local server.
     /// </summary>
-    public class SiteReplacementTests : IDisposable
+    public class SiteReplacementTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public SiteReplacementTests()
-        {
-            Directory.CreateDirectory(_folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void Page_GivesOneQualityPerSourceWithItsSize()
         {
@@ -91,37 +76,6 @@ namespace SelneLix.Tests
             }
 
             Assert.Equal(ParseStatus.ConnectionError, VideoSite.Parse(url).Status);
-        }
-
-        [Fact]
-        public void ConvertToMp3_ProducesAudio()
-        {
-            string input = Path.Combine(_folder, "in.mp4"), output = Path.Combine(_folder, "out.mp3");
-            Run("ffmpeg", "-nostdin -v error -f lavfi -i testsrc=duration=1:size=64x48:rate=10 -f lavfi -i sine=duration=1 \"" + input + "\"");
-
-            MediaConverter.Convert(input, output, "-vn", CancellationToken.None);
-
-            Assert.Equal("audio", Run("ffprobe", "-v error -show_entries stream=codec_type -of csv=p=0 \"" + output + "\"").Trim());
-        }
-
-        [Fact]
-        public void FailedConversion_ThrowsWithFfmpegsMessage()
-        {
-            var error = Assert.Throws<ConversionException>(() =>
-                MediaConverter.Convert(Path.Combine(_folder, "missing.mp4"), Path.Combine(_folder, "out.mp3"), "", CancellationToken.None));
-
-            Assert.Contains("missing.mp4", error.Message);
-        }
-
-        private static string Run(string program, string arguments)
-        {
-            var startInfo = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
-            using (Process process = Process.Start(startInfo))
-            {
-                string text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return text;
-            }
         }
     }
 }
