@@ -11,9 +11,6 @@ namespace VideoDownloader.Model.Enums
         DownloadAndConvert,
         Convert,
         Extract,
-        SaveAdaptiveAudio,
-        ConvertToFormat,
-        Download2Convert,
-        Download2ConvertCD
+        SaveAdaptiveAudio
     }
 }
