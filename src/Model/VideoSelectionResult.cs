@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using Common;
+using Common.Tools;
 using FMDownloaderSDK;
 using VideoDownloader.Model.Conversion;
 using VideoDownloader.Model.Enums;
@@ -43,5 +46,28 @@ namespace VideoDownloader.Model
         public PersistentParameters Persistent { get; private set; }
 
         public bool NeedToExportToiTunes { get; private set; }
+
+        /// <summary>
+        /// A selection made without the quality dialog (one-click, a playlist's videos): the file
+        /// is named after the title in the folder, with the extension and the output type the
+        /// action gives, as the dialog gives them.
+        /// </summary>
+        public static VideoSelectionResult WithoutDialog(SingleVideoInfo video, Link link, string folder,
+                                                         TaskAction action, ConversionType conversion)
+        {
+            OutputType type = action == TaskAction.ExtractAudio ? OutputType.FromAudioFormat(link.AudioType)
+                : action == TaskAction.DownloadAndConvert ? OutputType.FromConversionType(conversion)
+                : OutputType.FromVideoFormat(link.VideoType);
+            return new VideoSelectionResult(video, link, OutputPathFor(folder, video, link, action, conversion), action,
+                                            type, video.m_duration, PersistentParameters.NotPersistent, false);
+        }
+
+        public static string OutputPathFor(string folder, SingleVideoInfo video, Link link, TaskAction action,
+                                           ConversionType conversion)
+        {
+            string title = FilenameTools.RemoveInvalidCharsFromFileName(video.m_title ?? string.Empty);
+            if (string.IsNullOrWhiteSpace(title)) title = DravotoCommon.Untitled;
+            return Path.Combine(folder, title + link.GetExtensionByActionAndConversion(action, conversion));
+        }
     }
 }

@@ -5,7 +5,6 @@ namespace VideoDownloader.Tools
     /// </summary>
     public enum ViewModelMessage
     {
-        AccountAdditionConfirmed,
         AccountUpdated,
         ActivateWindow,
         AutomationFoldersUpdateRequested,
@@ -20,7 +19,6 @@ namespace VideoDownloader.Tools
         CloseAutomationDropOut,
         ClosePersistentDwonloadsDropOut,
         CloseQualityWindow,
-        EditAccountCancelled,
         LimitationsViewModelIsReady,
         Login,
         NeededToUpdateAccounts,

@@ -39,11 +39,6 @@ namespace VideoDownloader.ViewModels
             get { return _account.Site; }
         }
 
-        public string Login
-        {
-            get { return _account.Login; }
-        }
-
         public EditAccountViewModel EditViewModel
         {
             get { return _editViewModel; }
@@ -59,7 +54,6 @@ namespace VideoDownloader.ViewModels
             _account = _editViewModel.Account;
             OnPropertyChanged("Account");
             OnPropertyChanged("Site");
-            OnPropertyChanged("Login");
             Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.NeededToUpdateAccounts, this);
             Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.CloseAddAccountDropOut, this);
         }

@@ -248,23 +248,13 @@ namespace VideoDownloader.ViewModels
         }
 
         /// <summary>
-        /// One-click: the saved action, the link of the saved quality and the saved folder, with
-        /// an index added when the file is already there.
+        /// One-click: the saved action, the link of the saved quality and the saved folder.
         /// </summary>
         private VideoSelectionResult CreateAutomationResult(SingleVideoInfo info, List<Link> links)
         {
             AutomationParameters parameters = Automation.AutoParameters;
-            Link link = parameters.Quality.PickLink(links);
-            TaskAction action = parameters.Action;
-            ConversionType conversion = parameters.Conversion;
-            OutputType type = action == TaskAction.ExtractAudio ? OutputType.FromAudioFormat(link.AudioType)
-                : action == TaskAction.DownloadAndConvert ? OutputType.FromConversionType(conversion)
-                : OutputType.FromVideoFormat(link.VideoType);
-            string title = FilenameTools.RemoveInvalidCharsFromFileName(info.m_title ?? string.Empty);
-            if (string.IsNullOrWhiteSpace(title)) title = DravotoCommon.Untitled;
-            string path = Path.Combine(parameters.OutputFolder, title + link.GetExtensionByActionAndConversion(action, conversion));
-            return new VideoSelectionResult(info, link, FilenameTools.AddIndexToExistingFile(path), action, type,
-                                            info.m_duration, PersistentParameters.NotPersistent, false);
+            return VideoSelectionResult.WithoutDialog(info, parameters.Quality.PickLink(links), parameters.OutputFolder,
+                                                      parameters.Action, parameters.Conversion);
         }
 
         /// <summary>
@@ -511,7 +501,10 @@ namespace VideoDownloader.ViewModels
 
         private bool AskAdultPassword()
         {
-            var view = new Views.LockAdultSitesView(new LockAdultSitesViewModel(LockViewModelState.AdultDetected));
+            var view = new Views.LockAdultSitesView(new LockAdultSitesViewModel(LockViewModelState.AdultDetected))
+            {
+                Owner = System.Windows.Application.Current.MainWindow
+            };
             return view.ShowDialog() == true;
         }
 

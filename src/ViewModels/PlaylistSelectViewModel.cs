@@ -165,7 +165,7 @@ namespace VideoDownloader.ViewModels
         {
             foreach (var video in _videos)
             {
-                string path = PlaylistViewModel.VideoPath(OutputFile.FilePath, video.SingleVideoInfo, PickLink(video),
+                string path = VideoSelectionResult.OutputPathFor(OutputFile.FilePath, video.SingleVideoInfo, PickLink(video),
                                                           SelectedAction, SelectedConversionType);
                 video.ExistingFilePath = File.Exists(path) ? path : null;
             }

@@ -240,36 +240,16 @@ namespace VideoDownloader.ViewModels
             return quality.PickLink(video.m_qualities.Select(info => new Link(info, video.m_duration)).ToList());
         }
 
-        /// <summary>
-        /// The file a video of the playlist is saved to: its title in the playlist folder, with the
-        /// extension the action gives.
-        /// </summary>
-        internal static string VideoPath(string folder, SingleVideoInfo video, Link link, TaskAction action, ConversionType conversion)
-        {
-            return Path.Combine(folder, FilenameTools.RemoveInvalidCharsFromFileName(video.m_title) +
-                                        link.GetExtensionByActionAndConversion(action, conversion));
-        }
 
         private TaskViewModel Running
         {
             get { return _isFinished || _isStopped || _current < 0 ? null : _subtasks[_current]; }
         }
 
-        /// <summary>
-        /// Output type as the single-video dialog gives it: the link's format for a download,
-        /// the audio format for an extraction, else the playlist's conversion target.
-        /// </summary>
         private TaskParameters CreateParameters(SingleVideoInfo video)
         {
-            Link link = PickLink(video, _result.SelectedQuality);
-            OutputType type = _result.OutputType;
-            if (_result.SelectedAction == TaskAction.Download)
-                type = OutputType.FromVideoFormat(link.VideoType);
-            else if (_result.SelectedAction == TaskAction.ExtractAudio)
-                type = OutputType.FromAudioFormat(link.AudioType);
-            var selection = new VideoSelectionResult(video, link,
-                VideoPath(_result.OutputFolder, video, link, _result.SelectedAction, _result.Conversion),
-                _result.SelectedAction, type, video.m_duration, PersistentParameters.NotPersistent, false);
+            VideoSelectionResult selection = VideoSelectionResult.WithoutDialog(video, PickLink(video, _result.SelectedQuality),
+                _result.OutputFolder, _result.SelectedAction, _result.Conversion);
             return TaskParametersFactory.FromVideoSelectionResult(selection, new TaskInfo(selection, false));
         }
 

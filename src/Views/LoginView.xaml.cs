@@ -17,6 +17,13 @@ namespace VideoDownloader.Views
         {
             InitializeComponent();
             Style = (Style)TryFindResource("MyWindowStyle");
+            // A closed window cancels its attempt, so its view model ignores later Login answers.
+            Closed += (sender, e) => ((LoginViewModel)DataContext).CancelCommand.Execute(null);
+        }
+
+        private void CancelClick(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
 
         private void PasswordBoxPasswordChanged(object sender, RoutedEventArgs e)

@@ -3,7 +3,6 @@
 // the registry under HKCU\Software\SelneLix\Common; the version is the entry assembly's.
 using System;
 using System.ComponentModel;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using Microsoft.Win32;
@@ -24,7 +23,6 @@ namespace Common
 
         private readonly Guid _userId;
         private readonly bool _isFirstRun;
-        private Size _mainViewSize = Size.Empty;
 
         private ApplicationSettings()
         {
@@ -38,13 +36,6 @@ namespace Common
                 {
                     _userId = Guid.NewGuid();
                     key.SetValue("UserID", _userId.ToString());
-                }
-
-                double width, height;
-                if (double.TryParse(key.GetValue("MainViewWidth") as string, NumberStyles.Float, CultureInfo.InvariantCulture, out width)
-                    && double.TryParse(key.GetValue("MainViewHeight") as string, NumberStyles.Float, CultureInfo.InvariantCulture, out height))
-                {
-                    _mainViewSize = new Size(width, height);
                 }
             }
         }
@@ -62,21 +53,9 @@ namespace Common
         public bool UseRealtimeExtractIfAvailable { get; set; }
 
         /// <summary>
-        /// The last size of the main window, saved on every change; Size.Empty until one was saved.
+        /// The last normal-state size of the main window.
         /// </summary>
-        public Size MainViewSize
-        {
-            get { return _mainViewSize; }
-            set
-            {
-                _mainViewSize = value;
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RegistryPath))
-                {
-                    key.SetValue("MainViewWidth", value.Width.ToString(CultureInfo.InvariantCulture));
-                    key.SetValue("MainViewHeight", value.Height.ToString(CultureInfo.InvariantCulture));
-                }
-            }
-        }
+        public Size MainViewSize { get; set; }
 
         public Guid UserID
         {

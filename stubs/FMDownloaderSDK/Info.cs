@@ -85,7 +85,6 @@ namespace FMDownloaderSDK
         public long m_size;
         /// <summary>".mp4", ".webm", ".mp3"... from the URL path or the content type.</summary>
         public string m_extension;
-        public int m_height;
         /// <summary>False for an audio-only file.</summary>
         public bool m_hasVideo = true;
         /// <summary>Set when the site asked for a login; the download sends them again.</summary>

@@ -12,7 +12,7 @@ namespace FMDownloaderSDK
     {
         private const int TailLines = 10;
 
-        public static string FfmpegPath = "ffmpeg";
+        private const string FfmpegPath = "ffmpeg";
 
         /// <summary>
         /// Runs `ffmpeg -hide_banner -y -i input arguments output`. Throws ConversionException (message = the last lines

@@ -23,14 +23,14 @@ namespace SelneLix.Tests
 
             Assert.Contains(new Account(login, "secret", site), UserSettings.Instance.Accounts);
             var list = credentials.Accounts.ToList();
-            var viewModel = list.Single(a => a.Login == login);
+            var viewModel = list.Single(a => a.Account.Login == login);
             // The site group ends with the shared separator.
             Assert.Same(AccountViewModel.Empty, list[list.FindLastIndex(a => a.Site == site) + 1]);
 
             viewModel.EditViewModel.Login = login + "-edited";
             viewModel.EditViewModel.ConfirmAccountAdditionCommand.Execute(null);
 
-            Assert.Equal(login + "-edited", viewModel.Login);
+            Assert.Equal(login + "-edited", viewModel.Account.Login);
             Assert.Contains(new Account(login + "-edited", "secret", site), UserSettings.Instance.Accounts);
             Assert.DoesNotContain(new Account(login, "secret", site), UserSettings.Instance.Accounts);
 

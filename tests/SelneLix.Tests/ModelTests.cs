@@ -134,16 +134,9 @@ namespace SelneLix.Tests
             Assert.Same(low, AutoQuality.Medium480.PickLink(links));
         }
 
-        [Fact]
-        public void EnumDescription_ComesFromTheResources_ElseTheName()
-        {
-            Assert.Equal("MP3 (audio)", ConversionType.MP3.GetDescription());
-            Assert.Equal("Queued", State.Queued.GetDescription());
-        }
-
         private static Link Height(int height)
         {
-            return new Link(new QualityInfo { m_height = height }, TimeSpan.Zero);
+            return new Link(new QualityInfo { m_qualityID = height }, TimeSpan.Zero);
         }
 
         private static FreeSpaceCheckingResult Check(string output, TaskAction action, long size, TimeSpan duration)

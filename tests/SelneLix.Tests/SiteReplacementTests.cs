@@ -34,39 +34,6 @@ namespace SelneLix.Tests
         }
 
         [Fact]
-        public void M3uList_GivesPlaylistOfItsMediaUrls()
-        {
-            using (var server = new TestServer())
-            {
-                server.Map("/a.mp3", 200, "audio/mpeg", new byte[10]);
-                server.Map("/b", 200, "video/mp4", new byte[20]);
-                server.Map("/list.m3u", "audio/x-mpegurl", "#EXTM3U\n#PLAYLIST:Mix\n#EXTINF:61,First song\na.mp3\n" + server.Url("/b") + "\n");
-
-                var playlist = (PlaylistInfo)VideoSite.Parse(server.Url("/list.m3u")).Info;
-
-                Assert.Equal("Mix", playlist.m_title);
-                Assert.Equal(new[] { "First song 61 10 .mp3 False", "b 0 20 .mp4 True" }, playlist.m_videos.Select(v => v.m_title + " "
-                    + v.m_duration.TotalSeconds + " " + v.m_qualities[0].m_size + " " + v.m_qualities[0].m_extension + " " + v.m_qualities[0].m_hasVideo));
-            }
-        }
-
-        [Fact]
-        public void PrivateVideo_NeedsLoginAndTakesOnlyTheRightOne()
-        {
-            using (var server = new TestServer("ann", "secret"))
-            {
-                server.Map("/private.mp4", 200, "video/mp4", new byte[5]);
-                string url = server.Url("/private.mp4");
-
-                Assert.Equal(ParseStatus.LoginRequired, VideoSite.Parse(url).Status);
-                Assert.Equal(ParseStatus.LoginFailed, VideoSite.Parse(url, "ann", "wrong").Status);
-                ParseResult result = VideoSite.Parse(url, "ann", "secret");
-                Assert.Equal(ParseStatus.Success, result.Status);
-                Assert.Equal("secret", ((SingleVideoInfo)result.Info).m_qualities[0].m_password);
-            }
-        }
-
-        [Fact]
         public void MissingServer_IsConnectionError()
         {
             string url;

@@ -6,12 +6,8 @@ namespace VideoDownloader.Model.Errors
         Unknown,
         [LocalizableDescription("TaskErrorConnectionProblem")]
         ConnectionProblem,
-        [LocalizableDescription("TaskErrorDetectProblem")]
-        DetectProblem,
         [LocalizableDescription("TaskErrorDirectoryProblem")]
         DirectoryProblem,
-        [LocalizableDescription("TaskErrorNotEnoughFreeSpace")]
-        NotEnoughFreeSpace,
         [LocalizableDescription("TaskErrorSaveFileProblem")]
         SaveFileProblem,
         [LocalizableDescription("TaskErrorVideoNotFound")]

@@ -35,10 +35,5 @@ namespace VideoDownloader.Model.Parsing
         public string Name { get; private set; }
 
         public SiteID Site { get; private set; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }

@@ -40,7 +40,7 @@ namespace VideoDownloader.Model.Parsing
         /// </summary>
         public VideoSize VideoSize
         {
-            get { return _info.m_height > 0 ? new VideoSize(0, _info.m_height) : VideoSize.Empty; }
+            get { return _info.m_qualityID > 0 ? new VideoSize(0, _info.m_qualityID) : VideoSize.Empty; }
         }
 
         /// <summary>

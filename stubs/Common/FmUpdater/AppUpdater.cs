@@ -17,11 +17,6 @@ namespace FmUpdater
     public class UpdateStatus
     {
         public bool IsUpdateAvailable { get; set; }
-
-        /// <summary>The version the server offers; null when the check failed.</summary>
-        public Version NewVersion { get; set; }
-
-        public bool IsError { get; set; }
     }
 
     public static class AppUpdater
@@ -35,14 +30,14 @@ namespace FmUpdater
 
         /// <summary>
         /// Never throws: no address, a network failure or an answer that is not a version gives
-        /// IsError.
+        /// no update.
         /// </summary>
         public static UpdateStatus CheckForUpdate(AppType app, Version current, CultureInfo culture)
         {
             string address = UpdateAddress;
             if (string.IsNullOrEmpty(address))
             {
-                return new UpdateStatus { IsError = true };
+                return new UpdateStatus();
             }
             try
             {
@@ -52,11 +47,11 @@ namespace FmUpdater
                     answer = client.DownloadString(address + "?app=" + app + "&lang=" + culture.Name);
                 }
                 Version newVersion = Version.Parse(answer.Trim());
-                return new UpdateStatus { NewVersion = newVersion, IsUpdateAvailable = newVersion > current };
+                return new UpdateStatus { IsUpdateAvailable = newVersion > current };
             }
             catch (Exception)
             {
-                return new UpdateStatus { IsError = true };
+                return new UpdateStatus();
             }
         }
     }

@@ -10,11 +10,6 @@ namespace Common.Statistics
     {
         private readonly Dictionary<string, object> _fields = new Dictionary<string, object>();
 
-        public IDictionary<string, object> Fields
-        {
-            get { return _fields; }
-        }
-
         internal IStatisticsSender Sender { get; set; }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace Common.Advertising.Pages.ViewModel
             worker.DoWork += (sender, args) => args.Result = GetUpdateStatus(culture);
             worker.RunWorkerCompleted += (sender, args) =>
             {
-                Status = args.Error == null ? (UpdateStatus)args.Result : new UpdateStatus { IsError = true };
+                Status = args.Error == null ? (UpdateStatus)args.Result : new UpdateStatus();
                 OnCheckForUpdateComplete(EventArgs.Empty);
             };
             worker.RunWorkerAsync();
