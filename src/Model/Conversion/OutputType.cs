@@ -28,14 +28,6 @@ namespace VideoDownloader.Model.Conversion
             _conversion = conversion;
         }
 
-        /// <summary>
-        /// With the leading dot, empty for Unknown.
-        /// </summary>
-        public string Extension
-        {
-            get { return _extension; }
-        }
-
         public static OutputType FromVideoFormat(VideoFormat format)
         {
             switch (format)
@@ -76,32 +68,6 @@ namespace VideoDownloader.Model.Conversion
         public ConversionType ToConversionType()
         {
             return _conversion;
-        }
-
-        public override bool Equals(object obj)
-        {
-            var other = obj as OutputType;
-            return other != null && string.Equals(other._extension, _extension, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public override int GetHashCode()
-        {
-            return _extension.ToLowerInvariant().GetHashCode();
-        }
-
-        public static bool operator ==(OutputType left, OutputType right)
-        {
-            return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);
-        }
-
-        public static bool operator !=(OutputType left, OutputType right)
-        {
-            return !(left == right);
-        }
-
-        public override string ToString()
-        {
-            return _extension;
         }
     }
 }
