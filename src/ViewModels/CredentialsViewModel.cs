@@ -109,7 +109,7 @@ namespace VideoDownloader.ViewModels
         {
             RegroupAccounts(Accounts);
             UserSettings.Instance.Accounts.Clear();
-            UserSettings.Instance.Accounts.AddRange(Accounts.Select(accountViewModel => accountViewModel.Account));
+            UserSettings.Instance.Accounts.AddRange(Accounts.Where(accountViewModel => accountViewModel != AccountViewModel.Empty).Select(accountViewModel => accountViewModel.Account));
         }
 
         private void RegroupAccounts(IEnumerable<AccountViewModel> accounts)
@@ -122,7 +122,7 @@ namespace VideoDownloader.ViewModels
             }
         }
 
-        private void LoadAccounts()
+        public void LoadAccounts()
         {
             var viewModels = UserSettings.Instance.Accounts.Select(acc => new AccountViewModel(acc)).ToList();
             foreach (var viewModel in viewModels)

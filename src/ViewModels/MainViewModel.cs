@@ -542,6 +542,9 @@ namespace VideoDownloader.ViewModels
 
         private void ShowOptions()
         {
+            // Lists the accounts stored since the last opening, such as a login that the login
+            // window remembered.
+            Credentials.LoadAccounts();
             new Views.OptionsView(Credentials) { Owner = System.Windows.Application.Current.MainWindow }.ShowDialog();
         }
 

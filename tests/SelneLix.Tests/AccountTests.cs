@@ -40,6 +40,35 @@ namespace SelneLix.Tests
             Assert.DoesNotContain(viewModel.Account, UserSettings.Instance.Accounts);
         }
 
+        /// <summary>
+        /// A login remembered after the start (the login window adds it to the stored accounts) is
+        /// listed when Options opens, and an edit there stores exactly the listed accounts.
+        /// </summary>
+        [Fact]
+        public void RememberedLogin_IsListedInOptions_AndKeptByAnEdit()
+        {
+            var main = new MainViewModel();
+            var site = AccountType.SupportedAccountTypes.First().Site;
+            var remembered = new Account("remembered-" + Guid.NewGuid().ToString("N"), "pw", site);
+            UserSettings.Instance.Accounts.Add(remembered);
+            try
+            {
+                main.Credentials.LoadAccounts();
+                var viewModel = main.Credentials.Accounts.Single(a => a.Account.Equals(remembered));
+
+                viewModel.EditViewModel.AccountPassword = "changed";
+                viewModel.EditViewModel.ConfirmAccountAdditionCommand.Execute(null);
+
+                var listed = main.Credentials.Accounts.Where(a => a != AccountViewModel.Empty).Select(a => a.Account);
+                Assert.Equal(listed, UserSettings.Instance.Accounts);
+                Assert.Contains(new Account(remembered.Login, "changed", site), UserSettings.Instance.Accounts);
+            }
+            finally
+            {
+                UserSettings.Instance.Accounts.RemoveAll(account => account.Login == remembered.Login);
+            }
+        }
+
         [Fact]
         public void CancelledEditRestoresTheStoredValues()
         {
