@@ -91,10 +91,11 @@ namespace VideoDownloader.Services
 			}
 			else
 			{
-				// When every slot is open, the oldest message loses its slot. On equal creation
-				// times the lowest index wins.
+				// When every slot is open, the oldest message is closed and loses its slot. On equal
+				// creation times the lowest index wins.
 				DateTime oldestCreationTime = MessageQueue.Min(message => message.CreationTime);
 				int oldestMessageIndex = MessageQueue.FindIndex(message => message.CreationTime == oldestCreationTime);
+				MessageQueue[oldestMessageIndex].QuickClose();
 				MessageQueue[oldestMessageIndex] = messageViewModel;
 				SetPosition(messageView, oldestMessageIndex);
 				messageViewModel.Show();

@@ -122,17 +122,18 @@ namespace VideoDownloader.ViewModels
                 UpdateExtension();
 
                 UpdateExportToiTunesVisibility();
-                // Reset first so a conversion with no stored entry ends unchecked; otherwise its
-                // saved per-conversion state is restored.
-                NeedToExportToiTunes = false;
+                // A conversion with no stored entry ends unchecked; otherwise its saved
+                // per-conversion state is restored. The state is read before the setter writes it.
+                var needToExportToiTunes = false;
                 foreach (var pair in _settings.iTunesCheckBoxStates)
                 {
                     if (pair.Item1 == _selectedConversion)
                     {
-                        NeedToExportToiTunes = pair.Item2;
+                        needToExportToiTunes = pair.Item2;
                         break;
                     }
                 }
+                NeedToExportToiTunes = needToExportToiTunes;
 
                 OnPropertyChanged("SelectedConversion");
             }
@@ -485,7 +486,9 @@ namespace VideoDownloader.ViewModels
             SelectedConversion = _settings.LastSelectedConversion.GetDescription();
             // All three are cleared before the saved action is applied, so exactly one option ends
             // up true. Order matters: SelectedConversion above sets ConvertOption true, which this
-            // line undoes.
+            // line undoes. Clearing also unchecks the export, so the state the conversion restored
+            // is kept aside and set again at the end.
+            var needToExportToiTunes = NeedToExportToiTunes;
             OnlyDownloadOption = ExtractAudioOption = ConvertOption = false; //default action
             SelectedAction = _settings.LastSelectedAction;
             switch (SelectedAction)
@@ -507,6 +510,7 @@ namespace VideoDownloader.ViewModels
                 default:
                     break;
             }
+            NeedToExportToiTunes = needToExportToiTunes;
         }
 
         protected void UpdateExportToiTunesVisibility()

@@ -232,9 +232,9 @@ namespace VideoDownloader.ViewModels
                 else
                 {
                     Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.NewAccountCreated, this);
-                    // SelectedAccountType is read without a null check, so creating an account
-                    // assumes a type has been picked.
-                    UserSettings.Instance.LastSelectedAccountType = SelectedAccountType.Site;
+                    // With no type picked, the site the account was saved with (AutoDetect) is
+                    // remembered.
+                    UserSettings.Instance.LastSelectedAccountType = Site;
                 }
             }
             else

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using FMDownloaderSDK;
 using VideoDownloader.Model.Parsing;
 using VideoDownloader.Settings;
 using VideoDownloader.ViewModels;
@@ -38,6 +39,24 @@ namespace SelneLix.Tests
 
             Assert.DoesNotContain(viewModel, credentials.Accounts);
             Assert.DoesNotContain(viewModel.Account, UserSettings.Instance.Accounts);
+
+            // With no type picked the account is stored for any site, and that is remembered.
+            var lastType = UserSettings.Instance.LastSelectedAccountType;
+            try
+            {
+                add.SelectedAccountType = null;
+                add.Login = login;
+                add.AccountPassword = "secret";
+                add.ConfirmAccountAdditionCommand.Execute(null);
+
+                Assert.Contains(new Account(login, "secret", SiteID.AutoDetect), UserSettings.Instance.Accounts);
+                Assert.Equal(SiteID.AutoDetect, UserSettings.Instance.LastSelectedAccountType);
+            }
+            finally
+            {
+                UserSettings.Instance.Accounts.RemoveAll(account => account.Login == login);
+                UserSettings.Instance.LastSelectedAccountType = lastType;
+            }
         }
 
         /// <summary>
