@@ -148,7 +148,7 @@ namespace VideoDownloader.CustomControls
             }
         }
 
-        public bool RegSquareVisible
+        public bool RedSquareVisible
         {
             get { return DownloadManager.Instance.IsMaxSpeedLimited(); }
         }

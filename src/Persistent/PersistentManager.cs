@@ -140,7 +140,7 @@ namespace VideoDownloader.Persistent
             }
             else
             {
-                _logger.Warn("MainPertsistentList file not found");
+                _logger.Warn("MainPersistentList file not found");
             }
         }
 

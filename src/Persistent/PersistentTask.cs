@@ -60,7 +60,7 @@ namespace VideoDownloader.Persistent
 			_currentAction = videoTask.CurrentAction;
 			// Restore hands these paths back through PersistentParameters, and temp cleanup keeps
 			// any file listed here.
-			TempFileNames = videoTask.TempPathes;
+			TempFileNames = videoTask.TempPaths;
 
 			_thumbnailPath = thumbnailPath;
 		}

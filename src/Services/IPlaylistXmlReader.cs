@@ -7,6 +7,6 @@ namespace VideoDownloader.Services
         /// <summary>
         /// Records the output directory used for a playlist id.
         /// </summary>
-        void AddPlaylistToPlaylistDictionaty(string id, string outputDirectory);
+        void AddPlaylistToPlaylistDictionary(string id, string outputDirectory);
     }
 }

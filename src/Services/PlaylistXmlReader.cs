@@ -35,7 +35,7 @@ namespace VideoDownloader.Services
             return _playlists;
         }
 
-        public void AddPlaylistToPlaylistDictionaty(string id, string outputDirectory)
+        public void AddPlaylistToPlaylistDictionary(string id, string outputDirectory)
         {
             _playlists[id] = outputDirectory;
             Directory.CreateDirectory(Path.GetDirectoryName(_path));

@@ -18,7 +18,7 @@ namespace VideoDownloader.ViewModels
     /// </summary>
     public class AutomationViewModel : ViewModelBase
     {
-        private const int MaxSavefFoldersCount = 5;
+        private const int MaxSavedFoldersCount = 5;
 
         private AutoQuality _selectedQuality;
         private AutoAction _selectedAction;

@@ -116,7 +116,7 @@ namespace VideoDownloader.ViewModels
                 _selectedConversion = ConversionOutputFromString(value);
                 // Picking a conversion switches the action to DownloadAndConvert, since
                 // ConvertOption always sets that action when true.
-                SetConversioOptionManually();
+                SetConversionOptionManually();
                 FillSizes();
                 UpdateEstimatedVideoSize();
                 UpdateExtension();
@@ -453,7 +453,7 @@ namespace VideoDownloader.ViewModels
         /// Builds one candidate path per recent folder, all sharing the same file name; a single
         /// video gets the FLV extension as a placeholder until UpdateExtension runs.
         /// </summary>
-        protected void InitalizeOutputFiles()
+        protected void InitializeOutputFiles()
         {
             // Starting at -1 makes the assignment of 0 below pass the setter's equality check and
             // select the first folder. With no recent folders, that indexer throws.
@@ -564,7 +564,7 @@ namespace VideoDownloader.ViewModels
         }
 
 
-        private void SetConversioOptionManually()
+        private void SetConversionOptionManually()
         {
             ConvertOption = true;
         }

@@ -36,7 +36,7 @@ namespace VideoDownloader.ViewModels
 
         public ObservableCollection<AccountViewModel> Accounts { get; set; }
         private bool _listBoxVisibility;
-        private DelegateCommand<AccountViewModel> _removeAccountCommmand;
+        private DelegateCommand<AccountViewModel> _removeAccountCommand;
         private EditAccountViewModel _addAccountViewModel;
 
         public bool ListBoxVisibility
@@ -65,11 +65,11 @@ namespace VideoDownloader.ViewModels
         {
             get
             {
-                if (_removeAccountCommmand == null)
+                if (_removeAccountCommand == null)
                 {
-                    _removeAccountCommmand = new DelegateCommand<AccountViewModel>(RemoveAccount);
+                    _removeAccountCommand = new DelegateCommand<AccountViewModel>(RemoveAccount);
                 }
-                return _removeAccountCommmand;
+                return _removeAccountCommand;
             }
         }
 

@@ -41,7 +41,7 @@ namespace VideoDownloader.ViewModels {
 
         private string _login;
         private string _passwordString;
-        private bool _caspLockVisibility;
+        private bool _capsLockVisibility;
         private bool _errorLoginVisibility;
         private DelegateCommand _downloadCommand;
         private DelegateCommand _cancelCommand;
@@ -54,7 +54,7 @@ namespace VideoDownloader.ViewModels {
         private bool _isCancelled;
         private bool _accountNotForThisVideo;
         private Guid _loginGuid;
-        private string _caspIsOn = CapsIsOnString;
+        private string _capsIsOn = CapsIsOnString;
         /// <summary>
         /// Remembering the account is on by default.
         /// </summary>
@@ -150,7 +150,7 @@ namespace VideoDownloader.ViewModels {
 
         public string CapsIsOn {
             get {
-                return _caspIsOn;
+                return _capsIsOn;
             }
         }
 
@@ -171,10 +171,10 @@ namespace VideoDownloader.ViewModels {
         /// </summary>
         public bool CapsLockVisibility {
             get {
-                return _caspLockVisibility;
+                return _capsLockVisibility;
             }
             set {
-                _caspLockVisibility = value;
+                _capsLockVisibility = value;
                 OnPropertyChanged("CapsLockVisibility");
             }
         }

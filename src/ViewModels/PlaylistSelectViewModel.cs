@@ -56,7 +56,7 @@ namespace VideoDownloader.ViewModels
             }
             // The videos and the quality must exist before the first output folder is selected,
             // since that looks for files already downloaded there.
-            InitalizeOutputFiles();
+            InitializeOutputFiles();
             OfferRememberedFolder();
             SetLastActionAndConversion();
             FillSizes();
@@ -136,7 +136,7 @@ namespace VideoDownloader.ViewModels
                 : OutputType.Unknown;
             var result = new PlaylistSelectionResult(_info, _videos.Where(video => video.IsChecked).Select(video => video.SingleVideoInfo).ToList(),
                                                      OutputFile.FilePath, SelectedAction, type, SelectedConversionType, _selectedQuality.Quality);
-            _playlistXmlReader.AddPlaylistToPlaylistDictionaty(_info.m_url, OutputFile.FilePath);
+            _playlistXmlReader.AddPlaylistToPlaylistDictionary(_info.m_url, OutputFile.FilePath);
             _settings.LastSelectedPlaylistQuality = _selectedQuality.Quality;
             SaveTypeAndFolders();
             SetViewClosedByRequest();

@@ -147,8 +147,8 @@ namespace VideoDownloader.ViewModels
                                        ViewModelMessage.UpdatedCheckboxColumnWidth);
             // Order matters: the links must exist before a selection is restored, and the
             // selection must exist before the audio and video sizes can be estimated.
-            InitalizeOriginalLinks(links);
-            InitalizeOutputFiles();
+            InitializeOriginalLinks(links);
+            InitializeOutputFiles();
             // Assigning SelectedLink here already runs the update chain, so the size updates that
             // follow repeat that work for the selected link.
             SetLastSelectedLink();
@@ -179,7 +179,7 @@ namespace VideoDownloader.ViewModels
                                                                          SelectedConversionType);
         }
 
-        private void InitalizeOriginalLinks(List<Model.Parsing.Link> links)
+        private void InitializeOriginalLinks(List<Model.Parsing.Link> links)
         {
             _originalLinks = new ObservableCollection<Model.Parsing.Link>();
             // Size column is shown only if at least one link carries a non-empty VideoSize; an

@@ -49,7 +49,7 @@ namespace SelneLix.Tests
             {
                 server.Map("/v.mp4", 200, "video/mp4", _body);
                 TaskViewModel task = CreateTask(server.Url("/v.mp4"), "clip.mp4", TaskAction.Download);
-                string temp = task.Task.TempPathes.Single();
+                string temp = task.Task.TempPaths.Single();
 
                 CompletedEventArgs result = RunToEnd(task, task.StartAndQueue);
 
@@ -202,7 +202,7 @@ namespace SelneLix.Tests
 
                 task.Pause();
                 Thread.Sleep(500);
-                long partial = new FileInfo(task.Task.TempPathes.Single()).Length;
+                long partial = new FileInfo(task.Task.TempPaths.Single()).Length;
                 long sentBefore = server.BytesSent;
                 server.BytesPerSecond = 0;
                 task.Resume();

@@ -92,7 +92,7 @@ namespace SelneLix.Tests
         public void SavedTaskTempFile_SurvivesTheStart_AndOtherTempFilesGo()
         {
             TaskViewModel task = CreateTask("http://127.0.0.1:1/clip.mp4");
-            string partial = task.Task.TempPathes.Single();
+            string partial = task.Task.TempPaths.Single();
             File.WriteAllBytes(partial, _body);
             string stray = Path.Combine(TempFolderSettings.getTempFolder(), Guid.NewGuid().ToString("N") + ".part");
             File.WriteAllText(stray, "left by a task nobody saved");

@@ -67,7 +67,7 @@ namespace SelneLix.Tests
         {
             string id = "http://127.0.0.1/" + Guid.NewGuid().ToString("N") + ".m3u";
 
-            new PlaylistXmlReader().AddPlaylistToPlaylistDictionaty(id, _root);
+            new PlaylistXmlReader().AddPlaylistToPlaylistDictionary(id, _root);
 
             Assert.Equal(_root, new PlaylistXmlReader().GetPlaylistDictionary()[id]);
         }

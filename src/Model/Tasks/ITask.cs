@@ -19,6 +19,6 @@ namespace VideoDownloader.Model.Tasks
         /// </summary>
         TaskAction CurrentAction { get; }
 
-        IEnumerable<string> TempPathes { get; }
+        IEnumerable<string> TempPaths { get; }
     }
 }

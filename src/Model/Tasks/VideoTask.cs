@@ -33,7 +33,7 @@ namespace VideoDownloader.Model.Tasks
 
         private readonly TaskParameters _parameters;
         private readonly object _lock = new object();
-        private readonly List<string> _tempPathes = new List<string>();
+        private readonly List<string> _tempPaths = new List<string>();
         private CancellationTokenSource _cancellation;
         private bool _isRunning;
         private State _state = State.Queued;
@@ -52,11 +52,11 @@ namespace VideoDownloader.Model.Tasks
             if (parameters.Persistent.IsPersistent)
             {
                 _currentAction = parameters.Persistent.Action;
-                _tempPathes.AddRange(parameters.Persistent.TempFileNames);
+                _tempPaths.AddRange(parameters.Persistent.TempFileNames);
             }
-            if (_tempPathes.Count == 0)
+            if (_tempPaths.Count == 0)
             {
-                _tempPathes.Add(CreateTempPath(".part"));
+                _tempPaths.Add(CreateTempPath(".part"));
             }
         }
 
@@ -84,13 +84,13 @@ namespace VideoDownloader.Model.Tasks
             set { _currentAction = value; }
         }
 
-        public IEnumerable<string> TempPathes
+        public IEnumerable<string> TempPaths
         {
             get
             {
                 lock (_lock)
                 {
-                    return _tempPathes.ToList();
+                    return _tempPaths.ToList();
                 }
             }
         }
@@ -153,9 +153,9 @@ namespace VideoDownloader.Model.Tasks
                 {
                     return;
                 }
-                if (_tempPathes.Count == 0)
+                if (_tempPaths.Count == 0)
                 {
-                    _tempPathes.Add(CreateTempPath(".part"));
+                    _tempPaths.Add(CreateTempPath(".part"));
                 }
                 _isRunning = true;
                 _error = null;
@@ -213,7 +213,7 @@ namespace VideoDownloader.Model.Tasks
         {
             try
             {
-                string downloadPath = _tempPathes[0];
+                string downloadPath = _tempPaths[0];
                 // A task saved at its conversion stage has its whole download already.
                 if (_currentAction == TaskAction.Download || !File.Exists(downloadPath))
                 {
@@ -357,10 +357,10 @@ namespace VideoDownloader.Model.Tasks
             string outputPath;
             lock (_lock)
             {
-                outputPath = _tempPathes.Count > 1 ? _tempPathes[1] : CreateTempPath(Path.GetExtension(_parameters.OutputPath));
-                if (_tempPathes.Count == 1)
+                outputPath = _tempPaths.Count > 1 ? _tempPaths[1] : CreateTempPath(Path.GetExtension(_parameters.OutputPath));
+                if (_tempPaths.Count == 1)
                 {
-                    _tempPathes.Add(outputPath);
+                    _tempPaths.Add(outputPath);
                 }
             }
             string arguments = _parameters.Action == TaskAction.ExtractAudio
@@ -416,7 +416,7 @@ namespace VideoDownloader.Model.Tasks
         /// </summary>
         private void DeleteTempFiles()
         {
-            foreach (string path in _tempPathes)
+            foreach (string path in _tempPaths)
             {
                 try
                 {
@@ -427,7 +427,7 @@ namespace VideoDownloader.Model.Tasks
                     _logger.Warn(ex, "Cannot delete temp file " + path);
                 }
             }
-            _tempPathes.Clear();
+            _tempPaths.Clear();
         }
 
         private void OnStateChanged()
