@@ -26,7 +26,7 @@ namespace VideoDownloader.Persistent
 		/// </summary>
 		protected Brush CreateSiteIcon(string siteId, bool isAdult)
 		{
-			var source = new SiteIdToIconConverter().Convert(siteId, isAdult, (object) null, (object) null);
+			var source = new SiteIdToIconConverter().Convert(siteId, isAdult, null, null);
 			var brush = new ImageSourceToBrushConverter().Convert(source, null, null, null) as Brush;
 			var drawingBrush = brush as DrawingBrush;
 			if (drawingBrush != null) drawingBrush.AlignmentX = AlignmentX.Center;

@@ -361,7 +361,7 @@ namespace VideoDownloader.ViewModels
                     LoginResult answer = result.Status == ParseStatus.Success ? LoginResult.Success
                         : result.Status == ParseStatus.ConnectionError ? LoginResult.AppServerOff
                         : LoginResult.Failure;
-                    Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.Login, (object)answer);
+                    Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.Login, answer);
                     if (answer == LoginResult.Success)
                     {
                         _loginParsing = null;

@@ -37,7 +37,7 @@ namespace VideoDownloader.Views
         /// </summary>
         private void CapsLockKeyEvent(object sender, KeyEventArgs e)
         {
-            Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.CapsLock, (object)Keyboard.IsKeyToggled(Key.CapsLock));
+            Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.CapsLock, Keyboard.IsKeyToggled(Key.CapsLock));
         }
     }
 }

@@ -30,15 +30,15 @@ namespace VideoDownloader.Views {
       set {
         if (value) {
           _isOutputPathChangedManual = true;
-          Binding bindingEditer = new Binding("OutputFileEditablePath") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
-          cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, bindingEditer);
+          Binding binding = new Binding("OutputFileEditablePath") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
+          cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, binding);
         }
         else {
           _isOutputPathChangedManual = false;
-          Binding bindingEditer = new Binding("OutputFile.DisplayFilePath") { Mode = BindingMode.OneWay };
+          Binding binding = new Binding("OutputFile.DisplayFilePath") { Mode = BindingMode.OneWay };
           // Clears the existing two-way binding before the one-way binding is attached.
           cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, "");
-          cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, bindingEditer);
+          cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, binding);
         }
       }
     }
@@ -100,8 +100,8 @@ namespace VideoDownloader.Views {
       CheckBox checkBox = item.Template.FindName("checkBox", item) as CheckBox;
       // Both checks stop the click when the template has no checkbox or it is in the indeterminate
       // state.
-      if (checkBox == null) { return; } //this will prevert to select a checkbox if the item is selected only and not checkbox
-      if (checkBox.IsChecked == null) { return; } //this will prevert to select a checkbox if the item is selected only and not checkbox
+      if (checkBox == null) { return; } //this will prevent to select a checkbox if the item is selected only and not checkbox
+      if (checkBox.IsChecked == null) { return; } //this will prevent to select a checkbox if the item is selected only and not checkbox
 
       Button button = item.Template.FindName("showInFolderButton", item) as Button;
       if ((button != null) ) {
@@ -198,9 +198,9 @@ namespace VideoDownloader.Views {
     }
     #endregion MENU bar second list events
 
-    #region gijgok
+    #region list mouse events
 
-    private void list_MouseDoubleClick_1(object sender, MouseButtonEventArgs e) {
+    private void list_MouseDoubleClick(object sender, MouseButtonEventArgs e) {
       
     }
 

@@ -26,21 +26,21 @@ namespace VideoDownloader.Views
                 if (value)
                 {
                     _isOutputPathChangedManual = true;
-                    Binding binding1 = new Binding("OutputFileEditablePath");
-                    binding1.Mode = BindingMode.TwoWay;
-                    binding1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-                    cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, binding1);                        
+                    Binding binding = new Binding("OutputFileEditablePath");
+                    binding.Mode = BindingMode.TwoWay;
+                    binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+                    cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, binding);                        
                 }
                 else
                 {
                     _isOutputPathChangedManual = false;
-                    Binding binding1 = new Binding("OutputFile.DisplayFilePath");
-                    binding1.Mode = BindingMode.OneWay;
+                    Binding binding = new Binding("OutputFile.DisplayFilePath");
+                    binding.Mode = BindingMode.OneWay;
                     // Binding to an empty path first replaces the two-way binding, so the old
                     // editable value is detached before the read-only path is attached.
                     cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty, "");
                     cmbOutputFile.SetBinding(ComboBoxEditWithImg.EditableTextProperty,
-                                             binding1);
+                                             binding);
                 }
             }
         }
