@@ -150,22 +150,22 @@ namespace VideoDownloader.Converters
                 return null;
             if (value is int)
             {
-                int num = (int)value;
+                int errorCount = (int)value;
                 // Zero gives an empty string rather than null, so the label collapses but the
                 // binding still gets a value.
-                if (num == 0)
+                if (errorCount == 0)
                 {
                     return string.Empty;
                 }
                 else
                 {
-                    if (num == 1)
+                    if (errorCount == 1)
                     {
-                        return "(" + num.ToString() + " " + DravotoVideoDownloader.Error + ")";
+                        return "(" + errorCount.ToString() + " " + DravotoVideoDownloader.Error + ")";
                     }
                     else
                     {
-                        return "(" + num.ToString() + " " + DravotoVideoDownloader.Errors + ")";
+                        return "(" + errorCount.ToString() + " " + DravotoVideoDownloader.Errors + ")";
                     }
                 }
             }
@@ -200,33 +200,33 @@ namespace VideoDownloader.Converters
                 return timeSpan.ToString(format);
             }
 
-            StringBuilder stringOk = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
             if (timeSpan.TotalHours >= 1)
             {
                 // Whole hours come from TotalHours, so durations past a day keep counting, for
                 // example 26:05:09 rather than wrapping to 2.
-                stringOk.Append((int)timeSpan.TotalHours);
-                stringOk.Append(":");
+                builder.Append((int)timeSpan.TotalHours);
+                builder.Append(":");
             }
             if (timeSpan.TotalSeconds > 0)
             {
                 // Minutes are zero-padded only when there is a preceding hour part.
                 if (timeSpan.TotalHours >= 1)
                 {
-                    stringOk.Append(timeSpan.Minutes.ToString("00"));
+                    builder.Append(timeSpan.Minutes.ToString("00"));
                 }
                 else
                 {
-                    stringOk.Append(timeSpan.Minutes);
+                    builder.Append(timeSpan.Minutes);
                 }
-                stringOk.Append(":");
+                builder.Append(":");
             }
             // A zero or negative span produces an empty string.
             if (timeSpan.TotalSeconds > 0)
             {
-                stringOk.Append(timeSpan.Seconds.ToString("00"));
+                builder.Append(timeSpan.Seconds.ToString("00"));
             }
-            return stringOk.ToString();
+            return builder.ToString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -260,7 +260,7 @@ namespace VideoDownloader.Converters
                     return "∞";
                 }
 
-                StringBuilder stringOk = new StringBuilder();
+                StringBuilder builder = new StringBuilder();
                 if (timeSpan.TotalHours >= 1)
                 {
                     if (timeSpan.TotalDays >= 1)
@@ -269,26 +269,26 @@ namespace VideoDownloader.Converters
                     }
                     // Hours comes from the Hours component, which is safe here because spans of a
                     // day or more have already returned.
-                    stringOk.Append(timeSpan.Hours);
-                    stringOk.Append(":");
+                    builder.Append(timeSpan.Hours);
+                    builder.Append(":");
                 }
                 if (timeSpan.TotalSeconds > 0)
                 {
                     if (timeSpan.TotalHours >= 1)
                     {
-                        stringOk.Append(timeSpan.Minutes.ToString("00"));
+                        builder.Append(timeSpan.Minutes.ToString("00"));
                     }
                     else
                     {
-                        stringOk.Append(timeSpan.Minutes);
+                        builder.Append(timeSpan.Minutes);
                     }
-                    stringOk.Append(":");
+                    builder.Append(":");
                 }
                 if (timeSpan.TotalSeconds > 0)
                 {
-                    stringOk.Append(timeSpan.Seconds.ToString("00"));
+                    builder.Append(timeSpan.Seconds.ToString("00"));
                 }
-                return stringOk.ToString();
+                return builder.ToString();
             }
             return null;
         }

@@ -27,7 +27,7 @@ namespace VideoDownloader.CustomControls
 		{
             this.InitializeComponent();
 
-            this.SpeedLimitStP.Visibility = System.Windows.Visibility.Visible;
+            this.SpeedLimitPanel.Visibility = System.Windows.Visibility.Visible;
 
         }
 	}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Net;
 using Common.ViewModels;
 using VideoDownloader.Model;
 using VideoDownloader.Model.Parsing;
@@ -72,7 +71,7 @@ public class MultiImageThumbnailViewModel : ViewModelBase {
 
 	private System.Drawing.Bitmap LoadImage(string url)
 	{
-		return _tools.LoadImage(url, (CookieContainer)null, false, (Proxy)null);
+		return _tools.LoadImage(url, null, false, null);
 	}
 
 

@@ -111,7 +111,7 @@ namespace VideoDownloader.Views
             // Payloads of any other type are ignored.
             if (automationViewModel is AutomationViewModel)
             {
-                automationView.DataContext = automationViewModel as AutomationViewModel;
+                automationView.DataContext = automationViewModel;
             }
         }
 
@@ -119,7 +119,7 @@ namespace VideoDownloader.Views
         {
             if (collapsePanelViewModel is CollapsePanelViewModel)
             {
-                LimitationsCollapsePanel.DataContext = collapsePanelViewModel as CollapsePanelViewModel;
+                LimitationsCollapsePanel.DataContext = collapsePanelViewModel;
             }
         }
        
@@ -258,9 +258,9 @@ namespace VideoDownloader.Views
             // Once the view model is already exiting, the close goes ahead without running
             // ExitCommand again.
             if (model.IsAlreadyInExitState) return;
-            if (((MainViewModel)DataContext).ExitCommand != null)
+            if (model.ExitCommand != null)
             {
-                ((MainViewModel)this.DataContext).ExitCommand.Execute(false);                
+                model.ExitCommand.Execute(false);                
             }
         }
 

@@ -89,8 +89,7 @@ namespace VideoDownloader.Views {
       e2.RoutedEvent = UIElement.MouseWheelEvent;
       e2.Source = sender;
 
-      ScrollViewer parent = this.scroll;
-      parent.RaiseEvent(e2);
+      scroll.RaiseEvent(e2);
     }
 
     private void ListBoxItemClicked(object sender, RoutedEventArgs e) {
@@ -121,8 +120,7 @@ namespace VideoDownloader.Views {
         ListBoxItem item = sender as ListBoxItem;
         if (item == null) {  return; }
 
-        object templatePart = item.Template.FindName("checkBox", item);
-        CheckBox checkBox = templatePart as CheckBox;
+        CheckBox checkBox = item.Template.FindName("checkBox", item) as CheckBox;
         if (checkBox == null) {  return; }
 
         checkBox.IsChecked = _state;
