@@ -13,7 +13,7 @@ namespace VideoDownloader.Persistent
     {
         /// <summary>
         /// Disassembles the <see cref="IPersistentTask"/> instance and
-        /// polymorphicaly restores the <see cref="TaskViewModelsCollection"/> with it.
+        /// polymorphically restores the <see cref="TaskViewModelsCollection"/> with it.
         /// </summary>
         PersistentDownloadInfoViewModel Restore(MainViewModel mainViewModel);
         /// <summary>

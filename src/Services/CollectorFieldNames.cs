@@ -137,7 +137,7 @@ namespace VideoDownloader.Services
         public static readonly string SiteID = "SiteID";
 
         /// <summary>
-        /// Адрес разбирается как: Плейлист/ВидеодоК
+        /// Адрес разбирается как: Плейлист/Видеоролик
         /// </summary>
         public static readonly string UrlType = "UrlType";
 

@@ -81,8 +81,6 @@ namespace VideoDownloader.Services
 
 		public ObservableCollection<string> GetList(int currentSpeed)
 		{
-			var temp = new List<int>();
-			temp.Add(currentSpeed);
 			return CreateStringCollection(_speedLimits);
 		}
 

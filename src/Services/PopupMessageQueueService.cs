@@ -34,7 +34,7 @@ namespace VideoDownloader.Services
 		/// <summary>
 		/// Получает или задает минимальный отступ окна от нижней и правой границы экрана
 		/// </summary>
-		public static Size BottomLeftIndent { get; set; }
+		public static Size BottomRightIndent { get; set; }
 
 		/// <summary>
 		/// ClosingTime is not set here and stays 0 until assigned.
@@ -42,7 +42,7 @@ namespace VideoDownloader.Services
 		static PopupMessageQueueService()
 		{
 			MaxMessagesCount = 4;
-			BottomLeftIndent = new Size(3, 2);
+			BottomRightIndent = new Size(3, 2);
 		}
 
 		/// <summary>
@@ -137,11 +137,11 @@ namespace VideoDownloader.Services
 			// Invoke blocks until the window is placed on its dispatcher thread.
 			messageView.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
 				{
-					messageView.Left = SystemParameters.WorkArea.Right - messageView.Width - BottomLeftIndent.Width;
+					messageView.Left = SystemParameters.WorkArea.Right - messageView.Width - BottomRightIndent.Width;
 					// Example: slot 2 with a height of 100 places the top 302 above the work area
 					// bottom.
 					messageView.Top = SystemParameters.WorkArea.Bottom - (numberInQueue + 1) *
-						messageView.Height - BottomLeftIndent.Height;
+						messageView.Height - BottomRightIndent.Height;
 				}));
 		}
 
