@@ -29,7 +29,7 @@ namespace VideoDownloader.ViewModels
         private bool _convertOption;
         private ICommand _downloadCommand;
         private double _estimatedVideoSize;
-        private bool _exportToitunesVisibility;
+        private bool _exportToiTunesVisibility;
         private bool _needToExportToiTunes;
         private bool _onlyDownloadOption;
         private string _outName;
@@ -261,15 +261,15 @@ namespace VideoDownloader.ViewModels
             }
         }
 
-        public bool ExportToitunesVisibility
+        public bool ExportToiTunesVisibility
         {
-            get { return _exportToitunesVisibility; }
+            get { return _exportToiTunesVisibility; }
             set
             {
-                if (_exportToitunesVisibility == value)
+                if (_exportToiTunesVisibility == value)
                     return;
-                _exportToitunesVisibility = value;
-                OnPropertyChanged("ExportToitunesVisibility");
+                _exportToiTunesVisibility = value;
+                OnPropertyChanged("ExportToiTunesVisibility");
             }
         }
 
@@ -515,7 +515,7 @@ namespace VideoDownloader.ViewModels
 
         protected void UpdateExportToiTunesVisibility()
         {
-            ExportToitunesVisibility = ConvertOption && _selectedConversion.CanExportToiTunes();
+            ExportToiTunesVisibility = ConvertOption && _selectedConversion.CanExportToiTunes();
         }
 
         /// <summary>

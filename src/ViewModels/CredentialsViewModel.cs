@@ -28,7 +28,7 @@ namespace VideoDownloader.ViewModels
             LoadAccounts();
         }
 
-        private void NotifyCollectionChangedEventHandler(object sender, NotifyCollectionChangedEventArgs e)
+        private void AccountsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             ListBoxVisibility = Accounts.Count > 0;
         }
@@ -129,11 +129,10 @@ namespace VideoDownloader.ViewModels
             {
                 viewModel.RemoveAccountCommand = RemoveAccountCommand;
             }
-            var res = GroupAccounts(viewModels);
-            Accounts = new ObservableCollection<AccountViewModel>(res);
+            Accounts = new ObservableCollection<AccountViewModel>(GroupAccounts(viewModels));
             // The handler is attached only to this collection instance; the list box visibility
             // depends on Accounts never being replaced after loading.
-            Accounts.CollectionChanged += NotifyCollectionChangedEventHandler;
+            Accounts.CollectionChanged += AccountsCollectionChanged;
             ListBoxVisibility = Accounts.Count > 0;
         }
 

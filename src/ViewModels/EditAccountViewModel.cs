@@ -207,11 +207,11 @@ namespace VideoDownloader.ViewModels
                 Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.CancelAccountUpdate, this);
                 // An edit is undone by restoring the fields from the last confirmed account, so
                 // reopening the dialog shows those values.
-                RestorePreviousAccounts();
+                RestorePreviousAccount();
             }
         }
 
-        private void RestorePreviousAccounts()
+        private void RestorePreviousAccount()
         {
             Login = _notChangedAccount.Login;
             AccountPassword = _notChangedAccount.Password;

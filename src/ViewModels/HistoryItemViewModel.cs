@@ -87,36 +87,36 @@ namespace VideoDownloader.ViewModels
 
         private void ShowInFolderExecute()
         {
-            var pathToUnify = _historyItem.OutputPath;
+            var outputPath = _historyItem.OutputPath;
 
             // Malformed paths and failures to start explorer are swallowed, so the command then
             // does nothing.
             try
             {
-                string appendPath = null;
+                string explorerArguments = null;
                 // For an existing file, explorer's /select switch opens the folder with the file
                 // highlighted. The full path is quoted so spaces survive as one argument.
-                if (File.Exists(pathToUnify))
+                if (File.Exists(outputPath))
                 {
-                    appendPath = "/select, \"" + Path.GetFullPath(pathToUnify) + "\"";
+                    explorerArguments = "/select, \"" + Path.GetFullPath(outputPath) + "\"";
                 }
-                else if (Directory.Exists(pathToUnify))
+                else if (Directory.Exists(outputPath))
                 {
-                    appendPath = pathToUnify;
+                    explorerArguments = outputPath;
                 }
                 else
                 {
                     // When the output exists neither as a file nor as a folder, the parent folder
                     // is opened instead. If that is missing too, nothing is opened.
-                    var directoryPath = Path.GetDirectoryName(pathToUnify);
+                    var directoryPath = Path.GetDirectoryName(outputPath);
                     if (Directory.Exists(directoryPath))
                     {
-                        appendPath = directoryPath;
+                        explorerArguments = directoryPath;
                     }
                 }
 
-                if (!string.IsNullOrEmpty(appendPath))
-                    Process.Start("explorer.exe", appendPath);
+                if (!string.IsNullOrEmpty(explorerArguments))
+                    Process.Start("explorer.exe", explorerArguments);
             }
             catch
             {}

@@ -87,40 +87,40 @@ namespace VideoDownloader.ViewModels
         {
             // Loops over a copy, so the loop does not depend on _currentHistoryItems staying
             // unchanged while items are removed.
-            var temp = new ObservableCollection<HistoryItemViewModel>(_currentHistoryItems);
-            foreach (var item in temp)
+            var selectedItems = new ObservableCollection<HistoryItemViewModel>(_currentHistoryItems);
+            foreach (var item in selectedItems)
                 item.RemoveCommand.Execute(null);
         }
 
         private void UpdateFoundHistoryItems()
         {
-            ObservableCollection<HistoryItemViewModel> temp = null;
+            ObservableCollection<HistoryItemViewModel> foundItems = null;
             // With no worker or no result, FoundHistoryItems becomes null. Null means "no active
             // search" to the clear and remove handlers.
             if (null != _searchWorker && null != _searchWorker.Result)
             {
-                temp = new ObservableCollection<HistoryItemViewModel>();
+                foundItems = new ObservableCollection<HistoryItemViewModel>();
                 foreach (var download in _searchWorker.Result)
                 {
                     // Results are mapped back to existing view models by reference and kept in
                     // result order. Results without a view model are dropped.
-                    var item = _fullHistoryItems.FirstOrDefault(item_ => item_.HistoryItem == download);
+                    var item = _fullHistoryItems.FirstOrDefault(viewModel => viewModel.HistoryItem == download);
                     if (null != item)
-                        temp.Add(item);
+                        foundItems.Add(item);
                 }
             }
-            FoundHistoryItems = temp;
+            FoundHistoryItems = foundItems;
         }
 
         private void UpdateFullHistoryItems()
         {
-            var temp = new ObservableCollection<HistoryItemViewModel>();
+            var fullItems = new ObservableCollection<HistoryItemViewModel>();
             foreach (HistoryItem item in History.Instance)
             {
-                temp.Add(new HistoryItemViewModel(item));
+                fullItems.Add(new HistoryItemViewModel(item));
             }
 
-            HistoryItems = temp;
+            HistoryItems = fullItems;
         }
 
         private void ShowItemInBrowserExecute()

@@ -131,7 +131,7 @@ namespace VideoDownloader.ViewModels
         {
             _videoInfo = videoInfo;
             NeedToExportToiTunes = false;
-            ExportToitunesVisibility = false;
+            ExportToiTunesVisibility = false;
             _isSingleVideo = _videoInfo is SingleVideoInfo;
             Title = string.IsNullOrEmpty(videoInfo.m_title) ? DravotoCommon.Untitled : videoInfo.m_title;
             SetOutputName(Title);

@@ -41,12 +41,12 @@ namespace VideoDownloader.ViewModels
 
         public override void StartUpdateCheck()
         {
-            var b = new BackgroundWorker();
+            var worker = new BackgroundWorker();
             // No real check is made here; the two-second sleep only delays completion, and
             // completion always reports through OnCheckForUpdateComplete.
-            b.DoWork += (object sender, DoWorkEventArgs args) => Thread.Sleep(2000);
-            b.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs args) => OnCheckForUpdateComplete(System.EventArgs.Empty);
-            b.RunWorkerAsync();
+            worker.DoWork += (object sender, DoWorkEventArgs args) => Thread.Sleep(2000);
+            worker.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs args) => OnCheckForUpdateComplete(System.EventArgs.Empty);
+            worker.RunWorkerAsync();
         }
 
         public override void Show()
