@@ -32,10 +32,8 @@ namespace VideoDownloader.ViewModels
         public AutomationViewModel(bool isAutomationEnabled)
         {
             IsAutomationEnabled = isAutomationEnabled;
-            // Enum.GetValues already returns the members in an AutoQuality[]; the cast and Cast<>
-            // only turn it into a list used for description lookups.
-            _qualitiesEnumMembers = ((AutoQuality[])Enum.GetValues(typeof(AutoQuality))).Cast<AutoQuality>().ToList();
-            _actionEnumMembers = ((AutoAction[])Enum.GetValues(typeof(AutoAction))).Cast<AutoAction>().ToList();
+            _qualitiesEnumMembers = Enum.GetValues(typeof(AutoQuality)).Cast<AutoQuality>().ToList();
+            _actionEnumMembers = Enum.GetValues(typeof(AutoAction)).Cast<AutoAction>().ToList();
 
             // Both enum lists must be filled before these run, since the combo box items are built
             // from their descriptions.
@@ -74,7 +72,7 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         private AutoQuality GetAutoQualityByString(string value)
         {
-            return _qualitiesEnumMembers.Where(qualitiesEnumMember => qualitiesEnumMember.GetDescription() == value).FirstOrDefault();
+            return _qualitiesEnumMembers.Where(qualityEnumMember => qualityEnumMember.GetDescription() == value).FirstOrDefault();
         }
 
         private AutoAction GetAutoActionByString(string value)
@@ -172,9 +170,9 @@ namespace VideoDownloader.ViewModels
         private void InitQualities()
         {
             Qualities = new ObservableCollection<string>();
-            foreach (var qualitiesEnumMember in _qualitiesEnumMembers)
+            foreach (var qualityEnumMember in _qualitiesEnumMembers)
             {
-                Qualities.Add(qualitiesEnumMember.GetDescription());
+                Qualities.Add(qualityEnumMember.GetDescription());
             }
         }
 

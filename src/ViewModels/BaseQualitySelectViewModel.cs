@@ -571,7 +571,7 @@ namespace VideoDownloader.ViewModels
 
         private static ConversionType ConversionOutputFromString(string source)
         {
-            return ((ConversionType[])Enum.GetValues(typeof(ConversionType))).Cast<ConversionType>().FirstOrDefault(
+            return Enum.GetValues(typeof(ConversionType)).Cast<ConversionType>().FirstOrDefault(
                 conversionOutput => conversionOutput.GetDescription() == source);
         }
 

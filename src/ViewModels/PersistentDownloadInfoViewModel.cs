@@ -3,7 +3,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Common.Commands;
 using Common.ViewModels;
-using VideoDownloader.Persistent;
 
 namespace VideoDownloader.ViewModels
 {
@@ -69,7 +68,7 @@ namespace VideoDownloader.ViewModels
             _mainViewModel.Tasks.Insert(Math.Min(_queuePosition, _mainViewModel.Tasks.Count), task);
             task.Subscribe(_mainViewModel);
             task.StartAndQueue();
-            ((IPersistentInfoCollection)_mainViewModel).Remove(this);
+            _mainViewModel.Remove(this);
         }
 
         /// <summary>
@@ -78,7 +77,7 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         private void RemoveExecute()
         {
-            ((IPersistentInfoCollection)_mainViewModel).Remove(this);
+            _mainViewModel.Remove(this);
         }
     }
 }

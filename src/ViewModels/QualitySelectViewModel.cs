@@ -140,10 +140,10 @@ namespace VideoDownloader.ViewModels
 
             // The checkbox column width arrives as an object and is cast to double; any other
             // payload type throws InvalidCastException here.
-            Mediator<ViewModelMessage>.Instance.Register(new Action<object>(width =>
+            Mediator<ViewModelMessage>.Instance.Register(width =>
             {
                 FirstColumnWidth = (double) width;
-            }),
+            },
                                        ViewModelMessage.UpdatedCheckboxColumnWidth);
             // Order matters: the links must exist before a selection is restored, and the
             // selection must exist before the audio and video sizes can be estimated.
@@ -188,7 +188,7 @@ namespace VideoDownloader.ViewModels
             // Sorts the caller's list in place, largest Size first, so the caller sees the new
             // order too; with no remembered quality the first entry, the largest, becomes the
             // default.
-            links.Sort((Comparison<Model.Parsing.Link>) ((first, second) => second.Size.CompareTo(first.Size)));
+            links.Sort((first, second) => second.Size.CompareTo(first.Size));
             foreach (var link in links)
             {
                 _originalLinks.Add(link);
@@ -392,8 +392,7 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         private IEnumerable<string> GetYoutubeQualities()
         {
-            var result = _originalLinks.Select(link => link.DownloadInfo.m_qualityID.ToString()).ToList();
-            return result;
+            return _originalLinks.Select(link => link.DownloadInfo.m_qualityID.ToString()).ToList();
         }
     }
 }
