@@ -351,8 +351,8 @@ namespace VideoDownloader.ViewModels
                 // again and recurse. If no directory matches, the index keeps its old value.
                 for (int i = 0; i < OutputFiles.Count; i++)
                 {
-                    var val = OutputFiles[i];
-                    if (string.Equals(System.IO.Path.GetDirectoryName(_outputFile.FilePath), System.IO.Path.GetDirectoryName(val.FilePath)))
+                    var candidate = OutputFiles[i];
+                    if (string.Equals(System.IO.Path.GetDirectoryName(_outputFile.FilePath), System.IO.Path.GetDirectoryName(candidate.FilePath)))
                     {
                         _outputFileIndex = i;
                         OnPropertyChanged("OutputFileIndex");
@@ -474,9 +474,9 @@ namespace VideoDownloader.ViewModels
                 fileName = "";
             }
             OutputFiles = new ObservableCollection<OutputPathViewModel>();
-            foreach (var value in _settings.LastSelectedFolders)
+            foreach (var folder in _settings.LastSelectedFolders)
             {
-                OutputFiles.Add(new OutputPathViewModel(fileName, value));
+                OutputFiles.Add(new OutputPathViewModel(fileName, folder));
             }
             OutputFileIndex = 0;
         }
@@ -526,11 +526,11 @@ namespace VideoDownloader.ViewModels
         {
             if (OutputFile == null || IsNothingSelect()) return;
             var filename = Path.GetFileNameWithoutExtension(OutputFile.FileName);
-            foreach (var val in OutputFiles)
+            foreach (var candidate in OutputFiles)
             {
-                var file = Path.GetFileNameWithoutExtension(val.FileName);
+                var file = Path.GetFileNameWithoutExtension(candidate.FileName);
                 if (null != file)
-                    val.FileName = filename;
+                    candidate.FileName = filename;
             }
             UpdateExtension();
         }
@@ -548,10 +548,10 @@ namespace VideoDownloader.ViewModels
         {
             if (OutputFiles != null)
             {
-                foreach (var val in OutputFiles)
+                foreach (var candidate in OutputFiles)
                 {
-                    if (Path.GetExtension(val.FileName) != ext)
-                        val.FileName = Path.ChangeExtension(val.FileName, ext);
+                    if (Path.GetExtension(candidate.FileName) != ext)
+                        candidate.FileName = Path.ChangeExtension(candidate.FileName, ext);
                 }
             }
             if (OutputFile != null && Path.GetExtension(OutputFile.FileName) != ext)
