@@ -147,11 +147,11 @@ namespace VideoDownloader.ViewModels
                     accounts
                             .Where(acc => acc.Site != default(SiteID))
                             .GroupBy(acc => acc.Site)
-                            .OrderBy(acc => acc.Key);
+                            .OrderBy(group => group.Key);
             var siteAcc = new List<AccountViewModel>();
-            foreach (var g in siteAccGroups)
+            foreach (var group in siteAccGroups)
             {
-                siteAcc.AddRange(g.ToList());
+                siteAcc.AddRange(group.ToList());
                 siteAcc.Add(AccountViewModel.Empty);
             }
             return siteAcc;
